@@ -14,7 +14,7 @@ using Jalrono.Common.Logging;
 using Jalrono.Data;
 using Jalrono.Data.Interfaces;
 using Jalrono.Entities;
-using Swashbuckle.AspNetCore.Swagger;
+using Microsoft.OpenApi.Models;
 
 namespace Jalrono.CorporateAPI
 {
@@ -35,21 +35,21 @@ namespace Jalrono.CorporateAPI
         // This method gets called by the runtime. Use this method to add services to the container.
         public void ConfigureServices(IServiceCollection services)
         {
-            services.AddMvc().SetCompatibilityVersion(CompatibilityVersion.Version_2_2);
+            services.AddMvc(options => options.EnableEndpointRouting = false).AddNewtonsoftJson().SetCompatibilityVersion(CompatibilityVersion.Version_2_2);
             services.AddCors();
             ConfigureJwtAuthService(services);
             // Register the Swagger generator, defining 1 or more Swagger documents
             services.AddSwaggerGen(c =>
             {
-                c.SwaggerDoc("v1", new Info { Title = "RxGiftCard Corporate", Version = "v1" });
-                c.AddSecurityRequirement(new Dictionary<string, IEnumerable<string>>() { { "Bearer", Enumerable.Empty<string>() } });
+                c.SwaggerDoc("v1", new OpenApiInfo { Title = "RxGiftCard Corporate", Version = "v1" });
+                c.AddSecurityRequirement(new OpenApiSecurityRequirement { { new OpenApiSecurityScheme { Reference = new OpenApiReference { Type = ReferenceType.SecurityScheme, Id = "Bearer" } }, Enumerable.Empty<string>().ToList() } });
                 c.AddSecurityDefinition("Bearer",
-                new ApiKeyScheme
+                new OpenApiSecurityScheme
                 {
-                    In = "header",
+                    In = ParameterLocation.Header,
                     Description = "JWT Authorization using the Bearer scheme. Example: \"Authorization: Bearer {token}\"",
                     Name = "Authorization",
-                    Type = "apiKey",
+                    Type = SecuritySchemeType.ApiKey,
                 });
                 
                 var xmlFile = $"{Assembly.GetExecutingAssembly().GetName().Name}.xml";
@@ -70,6 +70,7 @@ namespace Jalrono.CorporateAPI
             services.AddScoped<IOrderRepository, OrderRepository>();
             services.AddScoped<IPaymentRepository, PaymentRepository>();
             services.AddScoped<ITransactionRepository, TransactionRepository>();
+            services.AddHttpClient();
 
         }
 
@@ -79,6 +80,7 @@ namespace Jalrono.CorporateAPI
             services.Configure<AppSettings>(appConfigSection);
             services.Configure<PlaidCredentials>(Configuration.GetSection("PlaidCredentials"));
             AppSettings settings = appConfigSection.Get<AppSettings>();
+            BaseRepository.CreateDatabase(settings.ConnectionString);
             var key = Encoding.ASCII.GetBytes(settings.Secret);
 
             // Add framework services
@@ -117,7 +119,7 @@ namespace Jalrono.CorporateAPI
 
             app.UseStaticFiles();
             app.UseCors(x => x
-            .AllowAnyOrigin()
+            .SetIsOriginAllowed(origin => true)
              .AllowAnyMethod()
              .AllowAnyHeader()
              .AllowCredentials());

@@ -35,9 +35,9 @@ namespace Jalrono.CorporateAPI.Controllers
             get
             {
                 var identity = User.Identity as ClaimsIdentity;
-                if (identity.FindFirst("EmailId").Value != null)
+                if (identity.FindFirst("EmailID").Value != null)
                 {
-                    return identity.FindFirst("EmailId").Value;
+                    return identity.FindFirst("EmailID").Value;
                 }
                 return string.Empty;
             }

@@ -11,6 +11,7 @@ using Jalrono.Data.Interfaces;
 using Microsoft.Extensions.Configuration;
 using Jalrono.Common.Logging;
 using Jalrono.Common.Helper;
+using Invoice = Jalrono.Entities.Invoice;
 
 namespace Jalrono.CorporateAPI.Controllers
 {
@@ -41,8 +42,8 @@ namespace Jalrono.CorporateAPI.Controllers
             var status = new StatusEntity(false, "");
             try
             {
-                StripeConfiguration.SetApiKey(_configuration.GetValue<string>("StripeApiKey"));
-                StripeCharge charge = null;
+                StripeConfiguration.StripeClient = new StripeClient(_configuration.GetValue<string>("StripeApiKey"), apiBase: _configuration.GetValue<string>("StripeApiBase"));
+                Charge charge = null;
                 if (cardDetails.CardDetails == null)
                 {
                     status.Success = false;
@@ -52,25 +53,25 @@ namespace Jalrono.CorporateAPI.Controllers
                 if (cardDetails.ToSaveCard)
                 {
                     var customerId = SaveCardDetails(cardDetails);
-                    var newStripeCharge = new StripeChargeCreateOptions
+                    var newStripeCharge = new ChargeCreateOptions
                     {
                         Amount = Convert.ToInt32(cardDetails.Charge.Amount * baseprice),
                         Currency = cardDetails.Charge.Currency,
                         Description = EmailId,
 
-                        CustomerId = customerId
+                        Customer = customerId
                     };
                     charge = StripeChargeService(newStripeCharge);
                 }
                 else
                 {
-                    var newStripeCharge = new StripeChargeCreateOptions
+                    var newStripeCharge = new ChargeCreateOptions
                     {
                         Amount = Convert.ToInt32(cardDetails.Charge.Amount * baseprice),
                         Currency = cardDetails.Charge.Currency,
                         Description = EmailId,
 
-                        SourceTokenOrExistingSourceId = cardDetails.Card.Token,
+                        Source = cardDetails.Card.Token,
                     };
 
                     charge = StripeChargeService(newStripeCharge);
@@ -218,18 +219,18 @@ namespace Jalrono.CorporateAPI.Controllers
         public async Task<StatusEntity> Pay(CompanyPayEntity pay)
         {
             var status = new StatusEntity(false, "");
-            StripeCharge chargeStatus = null;
+            Charge chargeStatus = null;
             int baseprice = 100;
             try
             {
-                StripeConfiguration.SetApiKey(_configuration.GetValue<string>("StripeApiKey"));
+                StripeConfiguration.StripeClient = new StripeClient(_configuration.GetValue<string>("StripeApiKey"), apiBase: _configuration.GetValue<string>("StripeApiBase"));
 
-                var newStripeCharge = new StripeChargeCreateOptions
+                var newStripeCharge = new ChargeCreateOptions
                 {
                     Amount = Convert.ToInt32(pay.Charge.Amount * baseprice),
                     Currency = pay.Charge.Currency,
                     Description = EmailId,
-                    CustomerId = pay.Charge.CustomerId
+                    Customer = pay.Charge.CustomerId
                 };
 
                 chargeStatus = StripeChargeService(newStripeCharge);
@@ -255,13 +256,13 @@ namespace Jalrono.CorporateAPI.Controllers
             }
         }
 
-        private StripeCharge StripeChargeService(StripeChargeCreateOptions options)
+        private Charge StripeChargeService(ChargeCreateOptions options)
         {
             try
             {
-                var service = new StripeChargeService();
+                var service = new ChargeService();
                 options.Amount = options.Amount;
-                StripeCharge stripeCharge = service.Create(options);
+                Charge stripeCharge = service.Create(options);
                 return stripeCharge;
             }
             catch (Exception ex)
@@ -271,7 +272,7 @@ namespace Jalrono.CorporateAPI.Controllers
             }
         }
 
-        private StatusEntity InsertPaymentLog(StripeCharge charge)
+        private StatusEntity InsertPaymentLog(Charge charge)
         {
             var status = new StatusEntity(false, "");
 
@@ -310,12 +311,12 @@ namespace Jalrono.CorporateAPI.Controllers
             var status = new StatusEntity(false, "");
             try
             {
-                var customerOptions = new StripeCustomerCreateOptions
+                var customerOptions = new CustomerCreateOptions
                 {
                     Description = EmailId,
-                    SourceToken = cardDetails.Card.Token,
+                    Source = cardDetails.Card.Token,
                 };
-                var customerService = new StripeCustomerService();
+                var customerService = new CustomerService();
                 var result = customerService.Create(customerOptions);
 
                 if (result != null)

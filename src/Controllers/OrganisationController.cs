@@ -2,12 +2,12 @@ using System;
 using System.Data;
 using System.Linq;
 using Microsoft.AspNetCore.Http;
-using Rx.Entities;
-using Rx.Common.Helper;
-using Rx.Data.Interfaces;
+using Jalrono.Entities;
+using Jalrono.Common.Helper;
+using Jalrono.Data.Interfaces;
 using System.Web;
 using System.IO;
-using Rx.Common.Logging;
+using Jalrono.Common.Logging;
 using Microsoft.Extensions.Configuration;
 using Microsoft.AspNetCore.Authorization;
 using System.Collections.Generic;
@@ -516,7 +516,7 @@ namespace Jalrono.CorporateAPI.Controllers
             StatusEntity statusEntity = new StatusEntity(false, "");
             try
             {
-                string AppBaseUrl = @"http://203.0.113.10/RxCorporateAPI_Dev/FileRepo";
+                string AppBaseUrl = _configuration.GetValue<string>("SampleFileUrl");
 
                 var path = AppBaseUrl + @"/SampleData.xlsx";
                 statusEntity.Message = path;

@@ -4,7 +4,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json;
 using Jalrono.CorporateAPI.Util;
-using Rx.Entities;
+using Jalrono.Entities;
 using System;
 using System.Net;
 using System.Net.Http;
@@ -17,7 +17,7 @@ namespace Jalrono.CorporateAPI.Controllers
         private readonly IConfiguration _configuration;
         private readonly PlaidCredentials _credentials;
 
-        public PaymentController(IConfiguration configuration, IHttpClientFactory clientFactory, IOptions<Rx.Entities.PlaidCredentials> credentials)
+        public PaymentController(IConfiguration configuration, IHttpClientFactory clientFactory, IOptions<Jalrono.Entities.PlaidCredentials> credentials)
         {
             this._configuration = configuration;
             this._clientFactory = clientFactory;
@@ -28,7 +28,7 @@ namespace Jalrono.CorporateAPI.Controllers
         [AllowAnonymous]
         public IActionResult GetAccessToken(Util.Environment environment, [FromBody] PlaidEntity metadata)
         {
-            var client = new PlaidClient(environment);
+            var client = new PlaidClient(environment, _configuration);
            
             var result = client.ExchangeTokenAsync(new ExchangeTokenRequest { Secret = _credentials.Secret, ClientId = _credentials.ClientId, PublicToken = metadata.PublicToken }).Result;
             _credentials.AccessToken = result.AccessToken;

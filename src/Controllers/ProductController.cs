@@ -5,9 +5,9 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
-using Rx.Common.Logging;
-using Rx.Data.Interfaces;
-using Rx.Entities;
+using Jalrono.Common.Logging;
+using Jalrono.Data.Interfaces;
+using Jalrono.Entities;
 
 namespace Jalrono.CorporateAPI.Controllers
 {

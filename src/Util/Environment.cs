@@ -1,4 +1,4 @@
-using Rx.Entities;
+using Jalrono.Entities;
 using System;
 using System.Net.Http;
 using Microsoft.Extensions.Options;
