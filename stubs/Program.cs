@@ -2,4 +2,5 @@
 var app = WebApplication.CreateBuilder(args).Build();
 SendGridStub.Map(app);
 StripeStub.Map(app);
+PlaidStub.Map(app);
 app.Run();
