@@ -189,15 +189,6 @@ namespace Jalrono.Entities
         public bool IsActive { get; set; }
     }
 
-    public class InventoryUser
-    {
-        public Guid UserID { get; set; }
-        public string FirstName { get; set; }
-        public string LastName { get; set; }
-        public string EmailID { get; set; }
-        public bool IsActive { get; set; }
-    }
-
     public class InventoryEntityRequest
     {
         public Guid InventoryID { get; set; }
@@ -206,7 +197,7 @@ namespace Jalrono.Entities
         public decimal UnitPrice { get; set; }
         public Guid UserID { get; set; }
         public Guid CompanyID { get; set; }
-        public List<InventoryUser> ListUser { get; set; }
+        public List<UserResponse> ListUser { get; set; }
     }
 
     public class SendGiftCardToUserResponse
@@ -216,7 +207,7 @@ namespace Jalrono.Entities
         public string CompanyName { get; set; }
     }
 
-    public class InventoryEntity : InventoryUser
+    public class InventoryEntity : UserResponse
     {
         public string ProductName { get; set; }
         public string ProductLogo { get; set; }

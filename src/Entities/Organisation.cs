@@ -48,20 +48,9 @@ namespace Jalrono.Entities
         public bool IsInCompany { get; set; }
     }
 
-    public class CompanyDetails
+    public class CompanyDetails : EditOrganisationEntity
     {
-        public Guid CompanyID { get; set; }
-        public string CompanyName { get; set; }
-        public string Address { get; set; }
-        public string City { get; set; }
-        public string State { get; set; }
-        public string Country { get; set; }
-        public string ZipCode { get; set; }
-        public string Website { get; set; }
-        public string PhoneNumber { get; set; }
-        public int IndustryID { get; set; }
         public string IndustryName { get; set; }
-        public int NoOfEmployeeID { get; set; }
         public string Image { get; set; }
         public string CompanyImagePath { get; set; }
     }

@@ -43,22 +43,22 @@ namespace Jalrono.CorporateAPI.Util
         }
     }
 
-    public class ExchangeTokenRequest
+    public class PlaidRequest
     {
         [JsonProperty("client_id")]
         public string ClientId { get; set; }
         [JsonProperty("secret")]
         public string Secret { get; set; }
+    }
+
+    public class ExchangeTokenRequest : PlaidRequest
+    {
         [JsonProperty("public_token")]
         public string PublicToken { get; set; }
     }
 
-    public class StripeTokenRequest
+    public class StripeTokenRequest : PlaidRequest
     {
-        [JsonProperty("client_id")]
-        public string ClientId { get; set; }
-        [JsonProperty("secret")]
-        public string Secret { get; set; }
         [JsonProperty("access_token")]
         public string AccessToken { get; set; }
         [JsonProperty("account_id")]
