@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Http.Headers;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
@@ -23,16 +24,18 @@ namespace Jalrono.CorporateAPI.Tests
         }
 
         [Fact]
-        public async Task UploadCompanyImagesRefusesAnEmptyFile()
+        public async Task UploadCompanyImagesRefusesAnEmptyFileOrAPage()
         {
             var upload = await Upload(Client, "api/Organisation/UploadCompanyImages", new byte[0], "logo.png");
             Assert.Equal("Please Select a Image", (string)upload["message"]);
+            Assert.Equal("Please Select a Image", (string)(await Upload(Client, "api/Organisation/UploadCompanyImages", new byte[] { 1 }, "logo.html"))["message"]);
         }
 
         [Fact]
         public async Task AuthenticateAnswersTokensAndNamesOrNotFound()
         {
             var logo = await Upload(Client, "api/Organisation/UploadCompanyImages", new byte[] { 1 }, "logo.png");
+            Assert.NotEqual((string)logo["companyImage"], (string)(await Upload(Client, "api/Organisation/UploadCompanyImages", new byte[] { 1 }, "logo.png"))["companyImage"]);
             var email = Unique("owner");
             await PostJson(Client, "api/Organisation/CorporateSignUp", new { CompanyName = "Acme", FirstName = "Ann", LastName = "Lee", EmailID = email, Password = "pw", CompanyImage = logo["companyImage"] });
 
@@ -55,8 +58,12 @@ namespace Jalrono.CorporateAPI.Tests
             Assert.True((bool)(await Post(Client, "api/Organisation/SetPassword", $"EmailTempKey={key}&NewPassword=second"))["success"]);
             Assert.False((bool)(await Post(Client, "api/Organisation/SetPassword", "EmailTempKey=unknown&NewPassword=third"))["success"]);
             Assert.False((bool)(await Authenticate(company.Email, "first"))["success"]);
-            Assert.True((bool)(await Authenticate(company.Email, "second"))["success"]);
-            var refresh = await Post(company.Client, "api/Auth/Refresh");
+            var tokens = await Authenticate(company.Email, "second");
+            Assert.True((bool)tokens["success"]);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await company.Client.PostAsync("api/Auth/Refresh", null)).StatusCode);
+            var client = Factory.CreateClient();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", (string)tokens["refreshToken"]);
+            var refresh = await Post(client, "api/Auth/Refresh");
             Assert.True((bool)refresh["success"]);
             Assert.NotNull((string)refresh["token"]);
         }

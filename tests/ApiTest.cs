@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -71,6 +72,17 @@ namespace Jalrono.CorporateAPI.Tests
         protected static string Mail(string to) =>
             new DirectoryInfo(Path.Combine(ApiFixture.Root, "stubs", "outbox")).GetFiles().OrderByDescending(x => x.LastWriteTimeUtc)
                 .Select(x => File.ReadAllText(x.FullName)).FirstOrDefault(x => x.StartsWith($"To: {to}\n"));
+
+        /// <summary>
+        /// Asserts that each call ("GET url" or "POST url") without a token answers 401.
+        /// </summary>
+        protected async Task Refused(params string[] calls)
+        {
+            foreach (var call in calls.Select(x => x.Split(' ')))
+            {
+                Assert.Equal(HttpStatusCode.Unauthorized, (await Client.SendAsync(new HttpRequestMessage(new HttpMethod(call[0]), call[1]))).StatusCode);
+            }
+        }
 
         protected async Task<JToken> Authenticate(string email, string password) =>
             await Post(Client, "api/Auth/corporateauthenticate", $"UserName={email}&Password={password}");

@@ -15,6 +15,7 @@ namespace Jalrono.CorporateAPI.Tests
             var company = await SignUp();
             Assert.Equal("Acme", (string)(await Get(company.Client, $"api/Organisation/GetCompanyByCompanyID?CompanyID={company.CompanyId}"))["companyName"]);
 
+            await Refused("POST api/Organisation/UpdateCompanyDetails");
             var update = await PostJson(company.Client, "api/Organisation/UpdateCompanyDetails", new { CompanyID = company.CompanyId, CompanyName = "Acme Ltd", City = "Oslo", IndustryID = 3 });
             Assert.True((bool)update["success"]);
             var logo = await Upload(company.Client, "api/Organisation/UploadCompanyImage", new byte[] { 7, 8, 9 }, "logo.jpg");

@@ -17,6 +17,7 @@ namespace Jalrono.CorporateAPI.Tests
             var company = await SignUp();
             var bob = new { CompanyId = company.CompanyId, FirstName = "Bob", EmailID = Unique("bob") };
             var cara = new { CompanyId = company.CompanyId, FirstName = "Cara", EmailID = Unique("cara") };
+            await Refused("POST api/Organisation/AddUserToCompany");
             var added = await PostJson(company.Client, "api/Organisation/AddUserToCompany", new { UserList = new[] { bob, cara } });
 
             Assert.All(added, x => Assert.True((bool)x["success"]));
@@ -40,6 +41,7 @@ namespace Jalrono.CorporateAPI.Tests
             var sample = await Client.GetByteArrayAsync(new System.Uri(url).PathAndQuery);
 
             Assert.Equal("please enter atleast one user", (string)(await Upload(company.Client, "api/Organisation/FileUpload", sample, "users.xlsx"))[0]["message"]);
+            Assert.Equal("there is a error in File Upload", (string)(await Upload(company.Client, "api/Organisation/FileUpload", new byte[] { 1 }, "users.xlsx"))[0]["message"]);
             Assert.Equal("please upload a valid Excel File", (string)(await Upload(company.Client, "api/Organisation/FileUpload", sample, "users.csv"))[0]["message"]);
             using (var workbook = new XLWorkbook(new MemoryStream(sample)))
             using (var filled = new MemoryStream())
@@ -62,6 +64,7 @@ namespace Jalrono.CorporateAPI.Tests
         {
             var company = await SignUp();
             var ids = await AddEmployees(company, "Bob", "Cara", "Carl");
+            await Refused("GET api/Organisation/GetAllUsersByCompany", "GET api/Organisation/GetUserById");
 
             var withC = await Get(company.Client, $"api/Organisation/GetAllUsersByCompany?CompanyId={company.CompanyId}&Alphabet=C");
             Assert.Equal(new[] { "Cara", "Carl" }, withC.Select(x => (string)x["firstName"]));
@@ -93,6 +96,7 @@ namespace Jalrono.CorporateAPI.Tests
             var company = await SignUp();
             var ids = await AddEmployees(company, "Bob", "Cara");
 
+            await Refused("POST api/Organisation/ActivateOrDeActivateUser");
             Assert.True((bool)(await Post(company.Client, $"api/Organisation/ActivateOrDeActivateUser?userId={ids[0]}&companyId={company.CompanyId}&isActive=false"))["success"]);
             var users = await Get(company.Client, $"api/Organisation/GetAllUsersByCompany?CompanyId={company.CompanyId}");
             Assert.Equal(new[] { false, true }, users.Select(x => (bool)x["isActive"]));

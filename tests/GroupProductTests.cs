@@ -22,6 +22,7 @@ namespace Jalrono.CorporateAPI.Tests
             await Post(company.Client, "api/Group/AddGroup", $"CompanyID={company.CompanyId}&GroupName=Marketing");
             var groups = await Get(company.Client, $"api/Group/GetGroupsByCompany?companyId={company.CompanyId}&alphabet=S");
             Assert.Equal("Support", (string)groups.Single()["groupName"]);
+            Assert.Empty(await Get((await SignUp()).Client, $"api/Group/GetGroupsByCompany?companyId={company.CompanyId}"));
             var members = await Post(company.Client, "api/Group/GetAllUserByGroup", $"GroupID={group["groupID"]}");
             Assert.Equal(new[] { "Cara", "Dan" }, members.Select(x => (string)x["firstName"]));
         }
@@ -34,6 +35,7 @@ namespace Jalrono.CorporateAPI.Tests
             var group = await Post(company.Client, "api/Group/AddGroup", $"CompanyID={company.CompanyId}&GroupName=Sales&UserIds={ids[0]}&UserIds={ids[1]}");
 
             Assert.True((bool)(await Post(company.Client, $"api/Group/ActivateOrDeActivateGroup?isActive=false&groupId={group["groupID"]}"))["success"]);
+            Assert.False((bool)(await Post((await SignUp()).Client, $"api/Group/ActivateOrDeActivateGroup?isActive=true&groupId={group["groupID"]}"))["success"]);
             Assert.True((bool)(await Post(company.Client, $"api/Group/ActivateOrDeActivateGroupUser?groupId={group["groupID"]}&isActive=false&userId={ids[0]}"))["success"]);
             var listed = (await Get(company.Client, $"api/Group/GetGroupsByCompany?companyId={company.CompanyId}")).Single();
             Assert.False((bool)listed["isActive"]);
@@ -51,12 +53,14 @@ namespace Jalrono.CorporateAPI.Tests
 
             var dropDown = await Get(company.Client, $"api/Group/GetAllUsersByCompanyDropDown?companyID={company.CompanyId}");
             Assert.Equal(new[] { "Cara" }, dropDown.Select(x => (string)x["firstName"]));
+            Assert.Empty(await Get((await SignUp()).Client, $"api/Group/GetAllUsersByCompanyDropDown?companyID={company.CompanyId}"));
         }
 
         [Fact]
         public async Task ChosenProductsShowInTheProductList()
         {
             var company = await SignUp();
+            await Refused("POST api/Product/AddProducts");
             var added = await Post(company.Client, "api/Product/AddProducts", $"[0].CompanyID={company.CompanyId}&[0].ProductID={Coffee}&[0].IsActive=true");
             Assert.True((bool)added["success"]);
 

@@ -15,6 +15,7 @@ namespace Jalrono.CorporateAPI.Tests
             var order = await PaidOrder(company);
             await Post(company.Client, "api/Orders/ConfirmOrder", OrderLines);
 
+            await Refused("GET api/Orders/GetInventory");
             var inventory = (await Get(company.Client, $"api/Orders/GetInventory?CompanyID={company.CompanyId}")).Single();
             Assert.Equal(order["orderID"], inventory["inventoryID"]);
             Assert.Equal(new[] { 2, 1 }, inventory["product"].Select(x => (int)x["quantity"]));
@@ -32,6 +33,7 @@ namespace Jalrono.CorporateAPI.Tests
             await Post(company.Client, $"api/Group/ActivateOrDeActivateGroupUser?groupId={group["groupID"]}&isActive=false&userId={ids[2]}");
 
             var add = $"api/Transaction/AddProductsToInventory";
+            await Refused("POST " + add, "POST api/Transaction/ActiveDeActiveInventoryUser");
             Assert.True((bool)(await Post(company.Client, add, $"InventoryID={inventory}&productId={Coffee}&UserID={ids[0]}"))["success"]);
             Assert.True((bool)(await Post(company.Client, add, $"InventoryID={inventory}&productId={Coffee}&GroupId={group["groupID"]}"))["success"]);
             Assert.Equal("please select atleast any 1 product", (string)(await Post(company.Client, add, $"InventoryID={inventory}&UserID={ids[0]}"))["message"]);
@@ -56,6 +58,7 @@ namespace Jalrono.CorporateAPI.Tests
             var send = $"InventoryID={inventory}&ProductID={Coffee}&ProductName=Coffee&UnitPrice=25" +
                        $"&ListUser[0].FirstName=Bob&ListUser[0].EmailID={bob}&ListUser[0].IsActive=true&ListUser[1].FirstName=Cara&ListUser[1].EmailID={cara}&ListUser[1].IsActive=false";
 
+            await Refused("POST api/Transaction/SendMailToInventoryUser");
             Assert.True((bool)(await Post(company.Client, "api/Transaction/SendMailToInventoryUser", send))["success"]);
             Assert.Contains("gift-card?email=" + bob, Mail(bob));
             Assert.Null(Mail(cara));

@@ -15,7 +15,7 @@ namespace Jalrono.CorporateAPI.Tests
         {
             var company = await SignUp();
             var order = await Post(company.Client, "api/Orders/ConfirmOrder", OrderLines);
-            Assert.StartsWith("PO", (string)order["purchaseOrderID"]);
+            Assert.Matches("^PO[0-9]{8}[A-Za-z0-9]{6}$", (string)order["purchaseOrderID"]);
             Assert.StartsWith("INV", (string)order["invoiceNumber"]);
             Assert.Equal(105m, (decimal)order["grandTotal"]);
 
@@ -30,6 +30,7 @@ namespace Jalrono.CorporateAPI.Tests
         [Fact]
         public async Task CorporateChargePaysLogsAndMailsTheInvoice()
         {
+            await Refused("POST api/Orders/CorporateCharge");
             var company = await SignUp();
             var order = await PaidOrder(company);
 
@@ -70,8 +71,10 @@ namespace Jalrono.CorporateAPI.Tests
 
             var card = (await Get(company.Client, "api/Orders/GetSavedCardDetails")).Single();
             Assert.Equal("4242", (string)card["last4"]);
-            var pay = await Post(company.Client, "api/Orders/Pay", $"Charge.Amount=10&Charge.Currency=usd&Charge.CustomerId={card["customerId"]}&ListOrderRequest[0].Quantity=1");
-            Assert.True((bool)pay["success"]);
+            var form = $"Charge.Amount=10&Charge.Currency=usd&Charge.CustomerId={card["customerId"]}&ListOrderRequest[0].Quantity=1";
+            Assert.Equal("Card not found", (string)(await Post((await SignUp()).Client, "api/Orders/Pay", form))["message"]);
+            Assert.True((bool)(await Post(company.Client, "api/Orders/Pay", form))["success"]);
+            Assert.Equal(2, (await Get(company.Client, "api/Orders/GetOrders")).Count());
             Assert.True((bool)(await Post(company.Client, $"api/Orders/DeleteSavedCard?customerId={card["customerId"]}"))["success"]);
             Assert.Empty(await Get(company.Client, "api/Orders/GetSavedCardDetails"));
         }
@@ -83,6 +86,7 @@ namespace Jalrono.CorporateAPI.Tests
             var order = await PaidOrder(company);
             await Post(company.Client, "api/Orders/ConfirmOrder", OrderLines);
 
+            await Refused("GET api/Orders/GetOrders", "GET api/Orders/GetOrderDetails", "GET api/Orders/GetSendInvoiceEmail", "POST api/Orders/GetConfirmedOrders");
             Assert.Equal(2, (await Get(company.Client, $"api/Orders/GetOrders?CompanyID={company.CompanyId}")).Count());
             Assert.Equal(4, (await Get(company.Client, $"api/Orders/GetOrderDetails?CompanyID={company.CompanyId}")).Count());
             var rows = await Get(company.Client, $"api/Orders/GetSendInvoiceEmail?orderID={order["orderID"]}");

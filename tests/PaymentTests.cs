@@ -8,18 +8,19 @@ namespace Jalrono.CorporateAPI.Tests
         public PaymentTests(ApiFixture factory) : base(factory) { }
 
         [Fact]
-        public async Task PublicTokenIsExchangedForAnAccessToken()
+        public async Task PublicTokenIsExchangedForABankAccountToken()
         {
-            var result = await PostJson(Client, "api/Payment?environment=Sandbox", new { PublicToken = "public-sandbox-" + System.Guid.NewGuid(), AccountId = "account-1" });
+            await Refused("POST api/Payment?environment=Sandbox");
+            var result = await PostJson((await SignUp()).Client, "api/Payment?environment=Sandbox", new { PublicToken = "public-sandbox-" + System.Guid.NewGuid(), AccountId = "account-1" });
             Assert.Equal(200, (int)result["statusCode"]);
-            Assert.StartsWith("access-sandbox-", (string)result["access_token"]);
-            Assert.NotNull((string)result["item_id"]);
+            Assert.StartsWith("btok_", (string)result["stripe_bank_account_token"]);
+            Assert.Null(result["access_token"]);
         }
 
         [Fact]
         public async Task EmptyPublicTokenAnswersThePlaidError()
         {
-            var result = await PostJson(Client, "api/Payment?environment=Sandbox", new { PublicToken = "", AccountId = "account-1" });
+            var result = await PostJson((await SignUp()).Client, "api/Payment?environment=Sandbox", new { PublicToken = "", AccountId = "account-1" });
             Assert.Equal(400, (int)result["statusCode"]);
             Assert.Equal("INVALID_PUBLIC_TOKEN", (string)result["exception"]["error_code"]);
         }

@@ -46,13 +46,13 @@ namespace Jalrono.CorporateAPI.Controllers
                     if (TokenResponse == null)
                         return NotFound(new { success = false, message = "Username or password is incorrect" });
                     TokenResponse.Token = GenerateToken(user, 10);
-                    TokenResponse.RefreshToken = GenerateToken(user, 30);
+                    TokenResponse.RefreshToken = GenerateToken(user, 30, "Refresh");
                     TokenResponse.Success = true;
                     TokenResponse.CompanyID = user.CompanyID;
                     TokenResponse.FirstName = user.FirstName;
                     TokenResponse.EmailID = user.EmailID;
                     TokenResponse.LastName = user.LastName;
-                    TokenResponse.ProfileImage = _configuration.GetValue<string>("RxImages:GetCompanyImageUrl") + "\\" + user.ProfileImage;
+                    TokenResponse.ProfileImage = _configuration.GetValue<string>("RxImages:GetCompanyImageUrl") + "/" + user.ProfileImage;
                 }
                 else
                 {
@@ -67,7 +67,7 @@ namespace Jalrono.CorporateAPI.Controllers
             return Ok(TokenResponse);
         }
        
-        private string GenerateToken(UserEntity user, int expireTime)
+        private string GenerateToken(UserEntity user, int expireTime, string tokenType = "Access")
         {
             try
             {
@@ -80,7 +80,8 @@ namespace Jalrono.CorporateAPI.Controllers
                 new Claim(ClaimTypes.Name, user.FirstName.ToString()),
                 new Claim("UserID", user.Id.ToString()),
                 new Claim("EmailID", user.EmailID.ToString()),
-                new Claim("CompanyID", user.CompanyID.ToString())
+                new Claim("CompanyID", user.CompanyID.ToString()),
+                new Claim("TokenType", tokenType)
             }),
                     Expires = DateTime.UtcNow.AddDays(expireTime),
                     SigningCredentials = new SigningCredentials(new SymmetricSecurityKey(key), SecurityAlgorithms.HmacSha256Signature)
@@ -101,6 +102,10 @@ namespace Jalrono.CorporateAPI.Controllers
             UserEntity user = new UserEntity();
             try
             {
+                if (User.FindFirst("TokenType")?.Value != "Refresh")
+                {
+                    return Unauthorized(new StatusEntity(false, "Unauthorized"));
+                }
                 // Get the id from token.
                 var UserID = this.UserId;
                 user = _userRepository.GetUserByUserId(UserID);
@@ -110,7 +115,7 @@ namespace Jalrono.CorporateAPI.Controllers
                 }
                 //  Initialize Token
                 var Token = GenerateToken(user, 10);
-                var RefreshToken = GenerateToken(user, 20);
+                var RefreshToken = GenerateToken(user, 20, "Refresh");
                 return Ok(new RefreshTokenEntity(Token, RefreshToken, true, null));
             }
             catch (Exception ex)

@@ -35,6 +35,7 @@ namespace Jalrono.CorporateAPI.Controllers
                     employeeResponse = result;
                     return result;
                 }
+                 req.CompanyID = CompanyID;
                  employeeResponse = _IGroupRepository.AddGroup(req);
 
             }
@@ -51,6 +52,7 @@ namespace Jalrono.CorporateAPI.Controllers
             GroupEntityResponse groupEditGroupName = new GroupEntityResponse();
             try
             {
+                editEmployeeGroupRequest.CompanyID = CompanyID;
                 groupEditGroupName = _IGroupRepository.EditGroup(editEmployeeGroupRequest);
  
             }
@@ -67,7 +69,7 @@ namespace Jalrono.CorporateAPI.Controllers
             List<GroupEntity> organisations = new List<GroupEntity>();
             try
             {
-                organisations = _IGroupRepository.GetGroups(companyId, alphabet);
+                organisations = _IGroupRepository.GetGroups(this.CompanyID, alphabet);
             }
             catch (Exception ex)
             {
@@ -82,7 +84,7 @@ namespace Jalrono.CorporateAPI.Controllers
             StatusEntity employeeActivateOrDeActivateReponse = new StatusEntity(false, "");
             try
             {
-                employeeActivateOrDeActivateReponse = _IGroupRepository.ActivateOrDeActivateGroup(isActive, groupId);
+                employeeActivateOrDeActivateReponse = _IGroupRepository.ActivateOrDeActivateGroup(isActive, groupId, CompanyID);
             }
             catch (Exception ex)
             {
@@ -98,7 +100,7 @@ namespace Jalrono.CorporateAPI.Controllers
             StatusEntity employeeActivateOrDeActivateReponse = new StatusEntity(false, "");
             try
             {
-                employeeActivateOrDeActivateReponse = _IGroupRepository.ActivateOrDeActivateGroupUser(groupId, isActive, userId);
+                employeeActivateOrDeActivateReponse = _IGroupRepository.ActivateOrDeActivateGroupUser(groupId, isActive, userId, CompanyID);
             }
             catch (Exception ex)
             {
@@ -114,6 +116,7 @@ namespace Jalrono.CorporateAPI.Controllers
             List<GroupUserResponse> GroupUser = new List<GroupUserResponse>();
             try
             {
+                groupUserRequest.CompanyID = CompanyID;
                 GroupUser = _IGroupRepository.GetAllUserByGroup(groupUserRequest);
                 
             }
@@ -131,7 +134,7 @@ namespace Jalrono.CorporateAPI.Controllers
             List<UserResponse> response = new List<UserResponse>();
             try
             {
-                response = _IGroupRepository.GetAllUsersByCompanyDropDown(companyID);
+                response = _IGroupRepository.GetAllUsersByCompanyDropDown(this.CompanyID);
             }
             catch (Exception ex)
             {

@@ -34,7 +34,6 @@ namespace Jalrono.CorporateAPI.Controllers
             _userRepository = userRepository;
         }
 
-        [AllowAnonymous]
         [HttpPost("CorporateCharge")]
         public async Task<StatusEntity> CorporateCharge(CompanyChargePaymnetEntity cardDetails)
         {
@@ -100,7 +99,6 @@ namespace Jalrono.CorporateAPI.Controllers
             }
         }
 
-        [AllowAnonymous]
         [HttpGet("GetSendInvoiceEmail")]
         public async Task<List<Invoice>> GetSendInvoiceEmail(Guid orderID)
         {
@@ -108,7 +106,7 @@ namespace Jalrono.CorporateAPI.Controllers
             SendVerificationMailReq message = new SendVerificationMailReq();
             try
             {
-                listOrderRequest = _orderRepository.GetSendInvoiceEmail(orderID);
+                listOrderRequest = _orderRepository.GetSendInvoiceEmail(orderID, CompanyID);
                 listOrderRequest.ForEach((x) => {
                     x.LogoPath = _configuration.GetValue<string>("RxImages:GetProductImageUrl") + @"\" + x.ProductLogo;
                 });
@@ -136,7 +134,7 @@ namespace Jalrono.CorporateAPI.Controllers
             OrderDetailResponse response = new OrderDetailResponse();
             try
             {
-                var po = "PO" + DateTime.UtcNow.Date.Year + DateTime.UtcNow.Date.Month + DateTime.UtcNow.Date.Day + RandomString.RandomStringGenerator(2);
+                var po = "PO" + DateTime.UtcNow.ToString("yyyyMMdd") + RandomString.RandomStringGenerator(6);
                 var inv = "INV" + po.Substring(2, (po.Length - 2));
                 foreach (var x in confirmOrderList.listOrderRequest)
                 {
@@ -182,13 +180,12 @@ namespace Jalrono.CorporateAPI.Controllers
 
 
         [HttpPost("GetConfirmedOrders")]
-        [AllowAnonymous]
         public async Task<AllOrderResponse> GetConfirmedOrders(Guid OrderID)
         {
             AllOrderResponse response = new AllOrderResponse();
             try
             {
-                response = _orderRepository.GetConfirmedOrders(OrderID);
+                response = _orderRepository.GetConfirmedOrders(OrderID, CompanyID);
                 foreach (var x in response.product)
                 {
                     x.LogoPath = _configuration.GetValue<string>("RxImages:GetProductImageUrl") + @"\" + x.ProductLogo;
@@ -224,6 +221,11 @@ namespace Jalrono.CorporateAPI.Controllers
             try
             {
                 StripeConfiguration.StripeClient = new StripeClient(_configuration.GetValue<string>("StripeApiKey"), apiBase: _configuration.GetValue<string>("StripeApiBase"));
+                if (!_paymentRepository.GetSavedCardDetails(UserId).Any(x => x.CustomerId == pay.Charge.CustomerId))
+                {
+                    status.Message = "Card not found";
+                    return status;
+                }
 
                 var newStripeCharge = new ChargeCreateOptions
                 {
@@ -240,6 +242,7 @@ namespace Jalrono.CorporateAPI.Controllers
                     pay.ListOrderRequest.ForEach((x) => { x.Status = chargeStatus.Paid; });
                     pay.ListOrderRequest.ForEach((x) => { x.CreatedBy = UserId; });
                     status = InsertPaymentLog(chargeStatus);
+                    _userRepository.InsertOrders(pay.ListOrderRequest, Guid.Empty);
                     return status;
                 }
                 else
@@ -284,15 +287,15 @@ namespace Jalrono.CorporateAPI.Controllers
                 payLog.Status = charge.Status;
                 payLog.Paid = charge.Paid;
                 payLog.FailureMessage = charge.FailureMessage;
-                payLog.seller_message = charge.Outcome.SellerMessage;
+                payLog.seller_message = charge.Outcome?.SellerMessage;
                 payLog.Currency = charge.Currency;
                 payLog.Amount = charge.Amount;
                 payLog.RefID = charge.Id;
                 payLog.ReceiverID = UserId;
                 payLog.ReceiptNumber = charge.ReceiptNumber;
-                payLog.outcome_network_status = charge.Outcome.NetworkStatus;
-                payLog.outcome_risk_level = charge.Outcome.RiskLevel;
-                payLog.outcome_type = charge.Outcome.Type;
+                payLog.outcome_network_status = charge.Outcome?.NetworkStatus;
+                payLog.outcome_risk_level = charge.Outcome?.RiskLevel;
+                payLog.outcome_type = charge.Outcome?.Type;
                 status = _paymentRepository.InsertPaymentLog(payLog);
             }
             catch (StripeException e)
@@ -363,7 +366,6 @@ namespace Jalrono.CorporateAPI.Controllers
             try
             {
                 response = _paymentRepository.DeleteSavedCard(customerId, UserId);
-                response.Success = true;
                 return response;
             }
             catch (Exception ex)
@@ -374,14 +376,13 @@ namespace Jalrono.CorporateAPI.Controllers
         }
 
 
-        [AllowAnonymous]
         [HttpGet("GetOrders")]
         public async Task<List<OrderResponse>> GetOrders(Guid CompanyID)
         {
             List<OrderResponse> listOrderResponse = new List<OrderResponse>();
             try
             {
-                listOrderResponse = _orderRepository.getOrders(CompanyID);
+                listOrderResponse = _orderRepository.getOrders(this.CompanyID);
                 foreach(var x in listOrderResponse)
                 {
                     foreach (var y in x.product) {
@@ -420,14 +421,13 @@ namespace Jalrono.CorporateAPI.Controllers
             return listOrderRequest;
         }
 
-        [AllowAnonymous]
         [HttpGet("GetInventory")]
         public async Task<List<Inventory>> GetInventory(Guid CompanyID)
         {
             List<Inventory> listOrderRequest = new List<Inventory>();
             try
             {
-                listOrderRequest = _orderRepository.GetInventory(CompanyID);
+                listOrderRequest = _orderRepository.GetInventory(this.CompanyID);
             }
             catch (Exception ex)
             {
@@ -437,14 +437,13 @@ namespace Jalrono.CorporateAPI.Controllers
         }
 
 
-        [AllowAnonymous]
         [HttpGet("GetOrderDetails")]
         public async Task<List<OrderDetails>> GetOrderDetails(Guid CompanyID)
         {
             List<OrderDetails> listOrderRequest = new List<OrderDetails>();
             try
             {
-                listOrderRequest = _orderRepository.GetOrderDetails(CompanyID);
+                listOrderRequest = _orderRepository.GetOrderDetails(this.CompanyID);
             }
             catch (Exception ex)
             {

@@ -44,10 +44,10 @@ namespace Jalrono.CorporateAPI.Controllers
                 string Url = MyHttpContext.AppBaseUrl;
                 string AppBaseUrl = Path.GetPathRoot(Environment.SystemDirectory) + _configuration.GetValue<string>("RxImages:CompanyImageUrl");
 
-                if (file.Length > 0)
+                if (file.Length > 0 && GetMimeTypes().TryGetValue(Path.GetExtension(file.FileName).ToLowerInvariant(), out var type) && type.StartsWith("image/"))
                 {
                     string extension = Path.GetExtension(Path.Combine(AppBaseUrl, file.FileName));
-                    string FileName = "CompanyIMG" + DateTime.Now.Day + DateTime.Now.Month + DateTime.Now.Year + DateTime.Now.Hour + DateTime.Now.Minute + DateTime.Now.Second + extension;
+                    string FileName = "CompanyIMG" + Guid.NewGuid().ToString("N") + extension;
                     string finalFilePath = Path.Combine(AppBaseUrl, FileName);
 
                     using (var fs = new FileStream(finalFilePath, FileMode.Create))
@@ -91,7 +91,7 @@ namespace Jalrono.CorporateAPI.Controllers
             try
             {
                 companyDetails = _organisationRepository.GetCompanyByCompanyID(CompanyID);
-                companyDetails.CompanyImagePath = _configuration.GetValue<string>("RxIMages:GetCompanyImageUrl") + "\\" + companyDetails.Image;
+                companyDetails.CompanyImagePath = _configuration.GetValue<string>("RxIMages:GetCompanyImageUrl") + "/" + companyDetails.Image;
 
             }
             catch (Exception ex)
@@ -146,7 +146,6 @@ namespace Jalrono.CorporateAPI.Controllers
         /// <param name="user"></param>
         /// <returns></returns>
         [HttpPost(nameof(AddUserToCompany))]
-        [AllowAnonymous]
         public List<AddUserResponse> AddUserToCompany([FromBody]AddUserList user)
         {
             List<AddUserResponse> response = null;
@@ -158,6 +157,7 @@ namespace Jalrono.CorporateAPI.Controllers
                     string temppassword = RandomString.RandomStringGenerator(5);
                     users.Password = EncryptDecrypt.Base64EncodingMethod(temppassword);
                     users.TempPassword = temppassword;
+                    users.CompanyId = CompanyID;
                 }
                 response = _organisationRepository.AddUserToCompany(user.UserList);
 
@@ -215,13 +215,12 @@ namespace Jalrono.CorporateAPI.Controllers
         /// <param name="Alphabet"></param>
         /// <returns></returns>
         [HttpGet(nameof(GetAllUsersByCompany))]
-        [AllowAnonymous]
         public async Task<List<UserResponse>> GetAllUsersByCompany(Guid CompanyId, string Alphabet = null)
         {
             List<UserResponse> response = new List<UserResponse>();
             try
             {
-                response = _organisationRepository.GetAllUsersByCompany(CompanyId, Alphabet);
+                response = _organisationRepository.GetAllUsersByCompany(this.CompanyID, Alphabet);
 
             }
             catch (Exception ex)
@@ -238,13 +237,12 @@ namespace Jalrono.CorporateAPI.Controllers
         /// <param name="CompanyId"></param>
         /// <returns></returns>
         [HttpGet(nameof(GetUserById))]
-        [AllowAnonymous]
         public async Task<UserEntity> GetUserById(Guid userId, Guid CompanyId)
         {
             UserEntity response = new UserEntity();
             try
             {
-                response = _organisationRepository.GetUserById(userId, CompanyId);
+                response = _organisationRepository.GetUserById(userId, this.CompanyID);
 
             }
             catch (Exception ex)
@@ -262,13 +260,12 @@ namespace Jalrono.CorporateAPI.Controllers
         /// <param name="companyId"></param>
         /// <returns></returns>
         [HttpGet(nameof(SearchUser))]
-        [AllowAnonymous]
         public async Task<List<CorporateUserEntity>> SearchUser(string userName, Guid companyId)
         {
             List<CorporateUserEntity> response = new List<CorporateUserEntity>();
             try
             {
-                response = _organisationRepository.SearchUser(userName, companyId);
+                response = _organisationRepository.SearchUser(userName, this.CompanyID);
 
             }
             catch (Exception ex)
@@ -284,12 +281,11 @@ namespace Jalrono.CorporateAPI.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpPost(nameof(FileUpload))]
-        [AllowAnonymous]
         public async Task<List<AddUserResponse>> FileUpload()
         {
             var responseobj = new AddUserResponse();
             List<AddUserResponse> response = new List<AddUserResponse>();
-            var file = Request.Form.Files[0];
+            var file = Request.Form.Files.FirstOrDefault();
 
             try
             {
@@ -371,8 +367,8 @@ namespace Jalrono.CorporateAPI.Controllers
                 SerilogLogging.LogException(nameof(OrganisationController), nameof(FileUpload), ex);
             }
 
-            responseobj.Message = "Uploaded Successfully";
-            responseobj.Success = true;
+            responseobj.Message = "there is a error in File Upload";
+            responseobj.Success = false;
             response.Add(responseobj);
             return response;
         }
@@ -452,8 +448,10 @@ namespace Jalrono.CorporateAPI.Controllers
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.IO.File.Delete(path);
+                throw ex;
             }
             return Users;
         }
@@ -565,7 +563,6 @@ namespace Jalrono.CorporateAPI.Controllers
         /// <param name="userId"></param>
         /// <returns></returns>
         [HttpPost(nameof(SearchUserMapToCompany))]
-        [AllowAnonymous]
         public async Task<List<StatusEntity>> SearchUserMapToCompany(Guid companyId, List<Guid> userId)
         {
             List<StatusEntity> response = new List<StatusEntity>();
@@ -580,7 +577,7 @@ namespace Jalrono.CorporateAPI.Controllers
                     response = status;
                     return status;
                 }
-                response = _organisationRepository.SearchUserMapToCompany(companyId, userId);
+                response = _organisationRepository.SearchUserMapToCompany(this.CompanyID, userId);
             }
             catch (Exception ex)
             {
@@ -598,13 +595,12 @@ namespace Jalrono.CorporateAPI.Controllers
         /// <param name="isActive"></param>
         /// <returns></returns>
         [HttpPost(nameof(ActivateOrDeActivateUser))]
-        [AllowAnonymous]
         public async Task<StatusEntity> ActivateOrDeActivateUser(Guid userId, Guid companyId, bool isActive)
         {
             StatusEntity statusEntity = new StatusEntity(false, "");
             try
             {
-                statusEntity = _organisationRepository.ActivateOrDeActivateUser(userId, companyId, isActive);
+                statusEntity = _organisationRepository.ActivateOrDeActivateUser(userId, this.CompanyID, isActive);
             }
             catch (Exception ex)
             {
@@ -664,8 +660,8 @@ namespace Jalrono.CorporateAPI.Controllers
 
             try
             {
-                companyDetails = _organisationRepository.GetCompanyByCompanyID(CompanyID);
-                companyDetails.Image = _configuration.GetValue<string>("RxImages:GetCompanyImageUrl") + "\\" + companyDetails.Image;
+                companyDetails = _organisationRepository.GetCompanyByCompanyID(this.CompanyID);
+                companyDetails.Image = _configuration.GetValue<string>("RxImages:GetCompanyImageUrl") + "/" + companyDetails.Image;
             }
             catch (Exception ex)
             {
@@ -680,13 +676,13 @@ namespace Jalrono.CorporateAPI.Controllers
         /// <param name="editOrganisationEntity"></param>
         /// <returns></returns>
         [HttpPost(nameof(UpdateCompanyDetails))]
-        [AllowAnonymous]
         public async Task<StatusEntity> UpdateCompanyDetails([FromBody]EditOrganisationEntity editOrganisationEntity)
         {
             StatusEntity statusEntity = new StatusEntity(false, "");
             try
             {
                 editOrganisationEntity.ModifiedBy = UserId; //Fetchig the LoginUser Details Usnig Base Contriller
+                editOrganisationEntity.CompanyID = CompanyID;
                 statusEntity = _organisationRepository.UpdateCompanyDetails(editOrganisationEntity);
             }
             catch (Exception ex)
@@ -713,7 +709,7 @@ namespace Jalrono.CorporateAPI.Controllers
 
                 if (file.Length > 0)
                 {
-                    string FileName = "CompanyIMG" + DateTime.Now.Day + DateTime.Now.Month + DateTime.Now.Year + DateTime.Now.Hour + DateTime.Now.Minute + DateTime.Now.Second + ".jpg";
+                    string FileName = "CompanyIMG" + Guid.NewGuid().ToString("N") + ".jpg";
                     string finalFilePath = Path.Combine(AppBaseUrl, FileName);
                     using (var fs = new FileStream(finalFilePath, FileMode.Create))
                     {

@@ -25,7 +25,7 @@ namespace Jalrono.CorporateAPI.Controllers
         }
 
         [HttpPost]
-        [AllowAnonymous]
+        [Authorize]
         public IActionResult GetAccessToken(Util.Environment environment, [FromBody] PlaidEntity metadata)
         {
             var client = new PlaidClient(environment, _configuration);
@@ -33,7 +33,7 @@ namespace Jalrono.CorporateAPI.Controllers
             var result = client.ExchangeTokenAsync(new ExchangeTokenRequest { Secret = _credentials.Secret, ClientId = _credentials.ClientId, PublicToken = metadata.PublicToken }).Result;
             _credentials.AccessToken = result.AccessToken;
             var result2 = client.StripeTokenAsync(new StripeTokenRequest { Secret = _credentials.Secret, ClientId = _credentials.ClientId, AccountId = metadata.AccountId, AccessToken = result.AccessToken }).Result;
-            return Ok(result);
+            return Ok(result.IsSuccessStatusCode ? (ResponseBase)result2 : result);
         }
     }
 

@@ -45,13 +45,13 @@ namespace Jalrono.CorporateAPI.Controllers
             }
         }
 
-        [AllowAnonymous]
         [HttpPost("AddProducts")]
         public async Task<StatusEntity> AddProducts(List<CompanyProducts> CompanyProducts)
         {
             StatusEntity status = new StatusEntity(false, "");
             try
             {
+                CompanyProducts.ForEach(x => x.CompanyID = CompanyID);
                 status = _IProductRepository.AddProducts(CompanyProducts);
             }
             catch (Exception ex)

@@ -41,7 +41,6 @@ namespace Jalrono.CorporateAPI.Controllers
             return orderedProducts;
         }
 
-        [AllowAnonymous]
         [HttpPost("AddProductsToInventory")]
         public async Task<StatusEntity> AddProductsToInventory(AddOrderedProductsRequest addOrderedProductsRequest)
         {
@@ -70,7 +69,7 @@ namespace Jalrono.CorporateAPI.Controllers
                 }
                 addOrderedProductsRequest.CreatedBy = this.UserId;
                 addOrderedProductsRequest.CompanyID = this.CompanyID;
-                addOrderedProductsRequest.BatchID = "BT-" + DateTime.UtcNow.Date.Year + DateTime.UtcNow.Date.Month + DateTime.UtcNow.Date.Day + RandomString.RandomStringGenerator(2);
+                addOrderedProductsRequest.BatchID = "BT-" + DateTime.UtcNow.ToString("yyyyMMdd") + RandomString.RandomStringGenerator(6);
 
                 statusEntity = _ITransactionRepository.AddOrderedProducts(addOrderedProductsRequest);
                
@@ -101,7 +100,6 @@ namespace Jalrono.CorporateAPI.Controllers
             return getInventoryDetails;
         }
 
-        [AllowAnonymous]
         [HttpPost("ActiveDeActiveInventoryUser")]
         public async Task<StatusEntity> ActiveDeActiveInventoryUser(ActiveDeActiveInventoryUser activeDeActiveInventoryUser)
         {
@@ -144,7 +142,6 @@ namespace Jalrono.CorporateAPI.Controllers
             return inventory;
         }
 
-        [AllowAnonymous]
         [HttpPost("SendMailToInventoryUser")]
         public async Task<SendGiftCardToUserResponse> SendMailToInventoryUser(InventoryEntityRequest inventorySendMail)
         {
@@ -183,12 +180,12 @@ namespace Jalrono.CorporateAPI.Controllers
                             }
                         }
 
+                        response = new SendGiftCardToUserResponse()
+                        {
+                            Message = "Sent Successfully",
+                            Success = true
+                        };
                     }
-                    response = new SendGiftCardToUserResponse()
-                    {
-                        Message = "Sent Successfully",
-                        Success = true
-                    };
                 }
                 else
                 {
@@ -203,6 +200,11 @@ namespace Jalrono.CorporateAPI.Controllers
             catch (Exception ex)
             {
                 SerilogLogging.LogException("CorporateApi", "SendMailToUser", ex);
+                response = new SendGiftCardToUserResponse()
+                {
+                    Message = "Error in sending Gift Card",
+                    Success = false
+                };
             }
 
             return response;

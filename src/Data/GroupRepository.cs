@@ -27,7 +27,7 @@ namespace Jalrono.Data
         {
             using (var db = Connection)
             {
-                if (db.Execute("UPDATE Groups SET GroupName = @GroupName WHERE GroupID = @GroupID", request) == 0)
+                if (db.Execute("UPDATE Groups SET GroupName = @GroupName WHERE GroupID = @GroupID AND CompanyID = @CompanyID", request) == 0)
                 {
                     return new GroupEntityResponse { GroupID = request.GroupID, Message = "Group not found" };
                 }
@@ -56,21 +56,23 @@ namespace Jalrono.Data
             }
         }
 
-        public StatusEntity ActivateOrDeActivateGroup(bool isActive, Guid groupId)
+        public StatusEntity ActivateOrDeActivateGroup(bool isActive, Guid groupId, Guid companyId)
         {
             using (var db = Connection)
             {
-                return db.Execute("UPDATE Groups SET IsActive = @isActive WHERE GroupID = @groupId", new { isActive, groupId }) > 0
+                return db.Execute("UPDATE Groups SET IsActive = @isActive WHERE GroupID = @groupId AND CompanyID = @companyId", new { isActive, groupId, companyId }) > 0
                     ? new StatusEntity(true, isActive ? "Group activated" : "Group deactivated")
                     : new StatusEntity(false, "Group not found");
             }
         }
 
-        public StatusEntity ActivateOrDeActivateGroupUser(Guid groupId, bool isActive, Guid userId)
+        public StatusEntity ActivateOrDeActivateGroupUser(Guid groupId, bool isActive, Guid userId, Guid companyId)
         {
             using (var db = Connection)
             {
-                return db.Execute("UPDATE GroupUser SET IsActive = @isActive WHERE GroupID = @groupId AND UserID = @userId", new { groupId, isActive, userId }) > 0
+                return db.Execute(
+                    @"UPDATE GroupUser SET IsActive = @isActive WHERE GroupID = @groupId AND UserID = @userId
+                        AND GroupID IN (SELECT GroupID FROM Groups WHERE CompanyID = @companyId)", new { groupId, isActive, userId, companyId }) > 0
                     ? new StatusEntity(true, isActive ? "User activated in the group" : "User deactivated in the group")
                     : new StatusEntity(false, "User not found in the group");
             }
@@ -82,7 +84,8 @@ namespace Jalrono.Data
             {
                 return db.Query<GroupUserResponse>(
                     @"SELECT u.Id AS UserID, u.FirstName, u.LastName, u.EmailID, u.MobileNumber, gu.IsActive
-                      FROM GroupUser gu JOIN Users u ON u.Id = gu.UserID WHERE gu.GroupID = @GroupID ORDER BY u.FirstName", request).ToList();
+                      FROM GroupUser gu JOIN Users u ON u.Id = gu.UserID JOIN Groups g ON g.GroupID = gu.GroupID
+                      WHERE gu.GroupID = @GroupID AND g.CompanyID = @CompanyID ORDER BY u.FirstName", request).ToList();
             }
         }
 

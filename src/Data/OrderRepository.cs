@@ -33,11 +33,11 @@ namespace Jalrono.Data
             return orders;
         }
 
-        public AllOrderResponse GetConfirmedOrders(Guid orderId)
+        public AllOrderResponse GetConfirmedOrders(Guid orderId, Guid companyId)
         {
             using (var db = Connection)
             {
-                return WithProducts(db, db.Query<AllOrderResponse>(OrderColumns + "WHERE OrderID = @orderId", new { orderId }).ToList()).FirstOrDefault();
+                return WithProducts(db, db.Query<AllOrderResponse>(OrderColumns + "WHERE OrderID = @orderId AND CompanyID = @companyId", new { orderId, companyId }).ToList()).FirstOrDefault();
             }
         }
 
@@ -83,11 +83,11 @@ namespace Jalrono.Data
             }
         }
 
-        public List<Invoice> GetSendInvoiceEmail(Guid orderId)
+        public List<Invoice> GetSendInvoiceEmail(Guid orderId, Guid companyId)
         {
             using (var db = Connection)
             {
-                return db.Query<Invoice>(OrderLineRows + "WHERE o.OrderID = @orderId", new { orderId }).ToList();
+                return db.Query<Invoice>(OrderLineRows + "WHERE o.OrderID = @orderId AND o.CompanyID = @companyId", new { orderId, companyId }).ToList();
             }
         }
 

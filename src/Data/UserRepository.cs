@@ -29,10 +29,11 @@ namespace Jalrono.Data
                 db.Open();
                 using (var transaction = db.BeginTransaction())
                 {
-                    var order = new { orderId = orderId == Guid.Empty ? Guid.NewGuid() : orderId, first.PurchaseOrderID, first.InvoiceNumber, first.AdminFee, first.GrandTotal, first.CreatedBy };
+                    var order = new { orderId = orderId == Guid.Empty ? Guid.NewGuid() : orderId, first.PurchaseOrderID, first.InvoiceNumber, first.AdminFee, first.GrandTotal, first.CreatedBy, first.Status };
                     var saved = orderId == Guid.Empty
-                        ? db.Execute(@"INSERT INTO Orders (OrderID, CompanyID, PurchaseOrderID, InvoiceNumber, AdminFee, GrandTotal, CreatedBy)
-                                       SELECT @orderId, CompanyID, @PurchaseOrderID, @InvoiceNumber, @AdminFee, @GrandTotal, @CreatedBy FROM Users WHERE Id = @CreatedBy", order, transaction)
+                        ? db.Execute(@"INSERT INTO Orders (OrderID, CompanyID, PurchaseOrderID, InvoiceNumber, AdminFee, GrandTotal, Status, CreatedBy, PaidDate)
+                                       SELECT @orderId, CompanyID, @PurchaseOrderID, @InvoiceNumber, @AdminFee, @GrandTotal, @Status, @CreatedBy, CASE WHEN @Status THEN CURRENT_TIMESTAMP END
+                                       FROM Users WHERE Id = @CreatedBy", order, transaction)
                         : db.Execute("UPDATE Orders SET AdminFee = @AdminFee, GrandTotal = @GrandTotal WHERE OrderID = @orderId AND Status = 0", order, transaction);
                     if (saved == 0)
                     {

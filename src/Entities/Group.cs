@@ -12,6 +12,7 @@ namespace Jalrono.Entities
 
     public class EditEmployeeGroupRequest
     {
+        public Guid CompanyID { get; set; }
         public Guid GroupID { get; set; }
         public string GroupName { get; set; }
         public List<Guid> UserIds { get; set; }
@@ -35,6 +36,7 @@ namespace Jalrono.Entities
 
     public class GroupUserRequest
     {
+        public Guid CompanyID { get; set; }
         public Guid GroupID { get; set; }
     }
 

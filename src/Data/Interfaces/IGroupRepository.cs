@@ -9,8 +9,8 @@ namespace Jalrono.Data.Interfaces
         GroupEntityResponse AddGroup(AddEmployeeGroupRequest request);
         GroupEntityResponse EditGroup(EditEmployeeGroupRequest request);
         List<GroupEntity> GetGroups(Guid companyId, string alphabet);
-        StatusEntity ActivateOrDeActivateGroup(bool isActive, Guid groupId);
-        StatusEntity ActivateOrDeActivateGroupUser(Guid groupId, bool isActive, Guid userId);
+        StatusEntity ActivateOrDeActivateGroup(bool isActive, Guid groupId, Guid companyId);
+        StatusEntity ActivateOrDeActivateGroupUser(Guid groupId, bool isActive, Guid userId, Guid companyId);
         List<GroupUserResponse> GetAllUserByGroup(GroupUserRequest request);
         List<UserResponse> GetAllUsersByCompanyDropDown(Guid companyId);
     }
