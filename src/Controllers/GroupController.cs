@@ -66,16 +66,16 @@ namespace Jalrono.CorporateAPI.Controllers
         [HttpGet("GetGroupsByCompany")]
         public async Task<List<GroupEntity>> GetGroupsByCompany(Guid companyId, string alphabet = null)
         {
-            List<GroupEntity> organisations = new List<GroupEntity>();
+            List<GroupEntity> groups = new List<GroupEntity>();
             try
             {
-                organisations = _IGroupRepository.GetGroups(this.CompanyID, alphabet);
+                groups = _IGroupRepository.GetGroups(this.CompanyID, alphabet);
             }
             catch (Exception ex)
             {
                 SerilogLogging.LogException("OrganisationController", "GetGroups", ex);
             }
-            return organisations;
+            return groups;
         }
 
         [HttpPost("ActivateOrDeActivateGroup")]

@@ -42,13 +42,13 @@ namespace Jalrono.CorporateAPI.Controllers
             {
                 var file = Request.Form.Files[0];
                 string Url = MyHttpContext.AppBaseUrl;
-                string AppBaseUrl = Path.GetPathRoot(Environment.SystemDirectory) + _configuration.GetValue<string>("RxImages:CompanyImageUrl");
+                string imageFolder = Path.GetPathRoot(Environment.SystemDirectory) + _configuration.GetValue<string>("RxImages:CompanyImageUrl");
 
                 if (file.Length > 0 && GetMimeTypes().TryGetValue(Path.GetExtension(file.FileName).ToLowerInvariant(), out var type) && type.StartsWith("image/"))
                 {
-                    string extension = Path.GetExtension(Path.Combine(AppBaseUrl, file.FileName));
+                    string extension = Path.GetExtension(Path.Combine(imageFolder, file.FileName));
                     string FileName = "CompanyIMG" + Guid.NewGuid().ToString("N") + extension;
-                    string finalFilePath = Path.Combine(AppBaseUrl, FileName);
+                    string finalFilePath = Path.Combine(imageFolder, FileName);
 
                     using (var fs = new FileStream(finalFilePath, FileMode.Create))
                     {
@@ -91,7 +91,7 @@ namespace Jalrono.CorporateAPI.Controllers
             try
             {
                 companyDetails = _organisationRepository.GetCompanyByCompanyID(CompanyID);
-                companyDetails.CompanyImagePath = _configuration.GetValue<string>("RxIMages:GetCompanyImageUrl") + "/" + companyDetails.Image;
+                companyDetails.CompanyImagePath = _configuration.GetValue<string>("RxImages:GetCompanyImageUrl") + "/" + companyDetails.Image;
 
             }
             catch (Exception ex)
@@ -291,11 +291,11 @@ namespace Jalrono.CorporateAPI.Controllers
             {
                 if (file != null)
                 {
-                    var newLineCharacter = "." + file.FileName.Split('.')[file.FileName.Split('.').Length - 1];
-                    if (newLineCharacter == ".xlsx")
+                    var extension = "." + file.FileName.Split('.')[file.FileName.Split('.').Length - 1];
+                    if (extension == ".xlsx")
                     {
                         //Create a new fileName
-                        var FileName = Guid.NewGuid().ToString() + newLineCharacter;
+                        var FileName = Guid.NewGuid().ToString() + extension;
 
                         var path = Path.Combine(Directory.GetCurrentDirectory(), "FileRepo", FileName);// path returns the physical path
 
@@ -705,12 +705,12 @@ namespace Jalrono.CorporateAPI.Controllers
             {
                 var file = Request.Form.Files[0];
                 string Url = MyHttpContext.AppBaseUrl;
-                string AppBaseUrl = Path.GetPathRoot(Environment.SystemDirectory) + _configuration.GetValue<string>("RxImages:CompanyImageUrl");
+                string imageFolder = Path.GetPathRoot(Environment.SystemDirectory) + _configuration.GetValue<string>("RxImages:CompanyImageUrl");
 
                 if (file.Length > 0)
                 {
                     string FileName = "CompanyIMG" + Guid.NewGuid().ToString("N") + ".jpg";
-                    string finalFilePath = Path.Combine(AppBaseUrl, FileName);
+                    string finalFilePath = Path.Combine(imageFolder, FileName);
                     using (var fs = new FileStream(finalFilePath, FileMode.Create))
                     {
                         file.CopyTo(fs);
