@@ -23,7 +23,6 @@ namespace Jalrono.CorporateAPI.Controllers
         public async Task<GroupEntityResponse> AddGroup(AddEmployeeGroupRequest req)
         {
             GroupEntityResponse employeeResponse = new GroupEntityResponse();
-            List<AddEmployeeGroupRequest> addEmployeeGroupRequest = new List<AddEmployeeGroupRequest>();
             try
             {
                 if(req.GroupName==null || req.GroupName==string.Empty)
@@ -32,7 +31,6 @@ namespace Jalrono.CorporateAPI.Controllers
                     {
                         Message = "Please Enter a valid group name"
                     };
-                    employeeResponse = result;
                     return result;
                 }
                  req.CompanyID = CompanyID;

@@ -264,9 +264,7 @@ namespace Jalrono.CorporateAPI.Controllers
             try
             {
                 var service = new ChargeService();
-                options.Amount = options.Amount;
-                Charge stripeCharge = service.Create(options);
-                return stripeCharge;
+                return service.Create(options);
             }
             catch (Exception ex)
             {

@@ -41,7 +41,6 @@ namespace Jalrono.CorporateAPI.Controllers
             try
             {
                 var file = Request.Form.Files[0];
-                string Url = MyHttpContext.AppBaseUrl;
                 string imageFolder = Path.GetPathRoot(Environment.SystemDirectory) + _configuration.GetValue<string>("RxImages:CompanyImageUrl");
 
                 if (file.Length > 0 && GetMimeTypes().TryGetValue(Path.GetExtension(file.FileName).ToLowerInvariant(), out var type) && type.StartsWith("image/"))
@@ -110,8 +109,6 @@ namespace Jalrono.CorporateAPI.Controllers
         [AllowAnonymous]
         public async Task<SignUpResponse> CorporateSignUp([FromBody]SignUpRequest value)
         {
-            string TempPassword = null;
-            SignUpRequest users = new SignUpRequest();
             SignUpResponse response = new SignUpResponse();
             try
             {
@@ -121,7 +118,6 @@ namespace Jalrono.CorporateAPI.Controllers
                 response = _organisationRepository.CorporateSignUp(value);
                 if (response.Success)
                 {
-                    string verifyMailLink = string.Empty;
                     sendVerification.ApiKey = _configuration.GetValue<string>("SendMail:SendGridKey");
                     sendVerification.UserID = response.UserID;
                     sendVerification.ToEmailID = response.EmailID;
@@ -166,7 +162,6 @@ namespace Jalrono.CorporateAPI.Controllers
 
                     if (res.Success)
                     {
-                        string verifyMailLink = string.Empty;
                         sendVerification.ApiKey = _configuration.GetValue<string>("SendMail:SendGridKey");
                         sendVerification.UserID = res.UserID;
                         sendVerification.ToEmailID = res.EmailID;
@@ -574,7 +569,6 @@ namespace Jalrono.CorporateAPI.Controllers
                     {
                         new StatusEntity(false,""){Message="Company Should not be Empty" }
                     };
-                    response = status;
                     return status;
                 }
                 response = _organisationRepository.SearchUserMapToCompany(this.CompanyID, userId);
@@ -656,8 +650,6 @@ namespace Jalrono.CorporateAPI.Controllers
         public async Task<CompanyDetails> GetCompanyByCompanyID(Guid CompanyID)
         {
             CompanyDetails companyDetails = new CompanyDetails();
-            string appBaseUrl = MyHttpContext.AppBaseUrl;
-
             try
             {
                 companyDetails = _organisationRepository.GetCompanyByCompanyID(this.CompanyID);
@@ -699,12 +691,10 @@ namespace Jalrono.CorporateAPI.Controllers
         [HttpPost(nameof(UploadCompanyImage))]
         public StatusEntity UploadCompanyImage()
         {
-            Guid CompanyId = CompanyID;
             StatusEntity statusEntity = new StatusEntity(false, "");
             try
             {
                 var file = Request.Form.Files[0];
-                string Url = MyHttpContext.AppBaseUrl;
                 string imageFolder = Path.GetPathRoot(Environment.SystemDirectory) + _configuration.GetValue<string>("RxImages:CompanyImageUrl");
 
                 if (file.Length > 0)
@@ -715,7 +705,7 @@ namespace Jalrono.CorporateAPI.Controllers
                     {
                         file.CopyTo(fs);
                     }
-                    statusEntity = _organisationRepository.UploadCompanyImage(FileName, CompanyId);
+                    statusEntity = _organisationRepository.UploadCompanyImage(FileName, CompanyID);
                     if (statusEntity.Success)
                     {
                         statusEntity.Message = _configuration.GetValue<string>("RxImages:GetCompanyImageUrl") + "/" + statusEntity.Message;

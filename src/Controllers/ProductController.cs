@@ -28,7 +28,6 @@ namespace Jalrono.CorporateAPI.Controllers
         {
             try
             {
-               string Url= MyHttpContext.AppBaseUrl;
                 ProductEntity.CompanyDetailsGroupProductResponse ProductList = _IProductRepository.GetProductList(UserId);
 
                 foreach (var product in ProductList.groupProductResponse)

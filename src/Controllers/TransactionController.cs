@@ -30,8 +30,7 @@ namespace Jalrono.CorporateAPI.Controllers
             List<OrderedProducts> orderedProducts = new List<OrderedProducts>();
             try
             {
-                Guid CompanyID = this.CompanyID;
-                orderedProducts = _ITransactionRepository.GetOrderedProducts(CompanyID, InventoryID);
+                orderedProducts = _ITransactionRepository.GetOrderedProducts(this.CompanyID, InventoryID);
               
             }
             catch (Exception ex)
@@ -55,7 +54,6 @@ namespace Jalrono.CorporateAPI.Controllers
                         Message = "please select atleast any 1 product",
                         Success = false
                     };
-                    statusEntity = status;
                     return status;
                 }
                 if (addOrderedProductsRequest.UserID == null && addOrderedProductsRequest.GroupId == null)
@@ -65,7 +63,7 @@ namespace Jalrono.CorporateAPI.Controllers
                         Message = "please select atleast any User or Group",
                         Success = false
                     };
-                    statusEntity = status; return status;
+                    return status;
                 }
                 addOrderedProductsRequest.CreatedBy = this.UserId;
                 addOrderedProductsRequest.CompanyID = this.CompanyID;
