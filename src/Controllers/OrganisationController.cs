@@ -463,8 +463,8 @@ namespace Jalrono.CorporateAPI.Controllers
             try
             {
 
-                ClosedXML.Excel.XLWorkbook wb = new ClosedXML.Excel.XLWorkbook();
-                ClosedXML.Excel.IXLWorksheet ws = wb.Worksheets.Add("Sheet1");
+                XLWorkbook wb = new XLWorkbook();
+                IXLWorksheet ws = wb.Worksheets.Add("Sheet1");
                 ws.Cell(1, 1).SetValue("Name");
                 ws.Cell(1, 1).Style.Font.Bold = true;
 
@@ -473,7 +473,7 @@ namespace Jalrono.CorporateAPI.Controllers
 
                 ws.Cell(1, 3).SetValue("Message");
                 ws.Cell(1, 3).Style.Font.Bold = true;
-                System.IO.MemoryStream stream = new System.IO.MemoryStream();
+                MemoryStream stream = new MemoryStream();
 
                 int firstrow = 2;
                 foreach (var user in res)

@@ -17,7 +17,7 @@ namespace Jalrono.CorporateAPI.Controllers
         private readonly IConfiguration _configuration;
         private readonly PlaidCredentials _credentials;
 
-        public PaymentController(IConfiguration configuration, IHttpClientFactory clientFactory, IOptions<Jalrono.Entities.PlaidCredentials> credentials)
+        public PaymentController(IConfiguration configuration, IHttpClientFactory clientFactory, IOptions<PlaidCredentials> credentials)
         {
             this._configuration = configuration;
             this._clientFactory = clientFactory;
@@ -51,6 +51,6 @@ namespace Jalrono.CorporateAPI.Controllers
         public string RequestId { get; set; }
         public PlaidExceptionEntity Exception;
         public HttpStatusCode StatusCode { get; internal set; }
-        public bool IsSuccessStatusCode => StatusCode == System.Net.HttpStatusCode.OK;
+        public bool IsSuccessStatusCode => StatusCode == HttpStatusCode.OK;
     }
 }
