@@ -8,7 +8,6 @@ using System.Text.Json.Nodes;
 public static class PlaidStub
 {
     private static readonly ConcurrentDictionary<string, string> accessTokens = new();
-    private static readonly ConcurrentDictionary<string, string> bankAccountTokens = new();
 
     public static void Map(WebApplication app)
     {
@@ -28,7 +27,7 @@ public static class PlaidStub
             if (refusal != null) return refusal;
             var accessToken = (string)body["access_token"];
             if (accessToken == null || !accessTokens.Values.Contains(accessToken)) return Error("INVALID_ACCESS_TOKEN", "provided access token is in an invalid format");
-            var token = bankAccountTokens[accessToken] = "btok_" + Guid.NewGuid().ToString("N")[..14];
+            var token = "btok_" + Guid.NewGuid().ToString("N")[..14];
             app.Logger.LogInformation("Plaid bank account token {Token} for {AccessToken}, account {AccountId}", token, accessToken, (string)body["account_id"]);
             return Results.Json(new { stripe_bank_account_token = token, request_id = Guid.NewGuid().ToString("N") });
         });
